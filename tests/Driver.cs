@@ -27,7 +27,10 @@ public abstract class GameTest : IDisposable
     public void Dispose()
     {
         Console.SetOut(Console0);
-        Directory.Delete(Folder, true);
+        if (Directory.Exists(Folder))
+        {
+            Directory.Delete(Folder, true);
+        }
     }
 
     /// <summary>
