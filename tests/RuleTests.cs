@@ -111,8 +111,8 @@ public class RuleTests : GameTest
         Do("wait 2.5");
 
         Assert.False(part.IsRotating);
-        Assert.True(cubes[1].transform.position == new Vector3(5, 0, 4), cubes[1].transform.position.ToString());
-        Assert.True(cubes[2].transform.position == new Vector3(5, 1, 5), cubes[2].transform.position.ToString());
+        Assert.True(cubes[1].transform.position == new Vector3(5, 0, 4));
+        Assert.True(cubes[2].transform.position == new Vector3(5, 1, 5));
     }
 
     [Fact]

@@ -94,13 +94,13 @@ namespace UnityEngine
             rotation = Quaternion.LookRotation(worldPosition - position, worldUp);
         }
 
-        public Vector3 TransformPoint(Vector3 point)
+        internal Vector3 TransformPoint(Vector3 point)
         {
             Vector3 inParent = localPosition + localRotation * Vector3.Scale(localScale, point);
             return parent == null ? inParent : parent.TransformPoint(inParent);
         }
 
-        public Vector3 InverseTransformPoint(Vector3 point)
+        internal Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 inParent = parent == null ? point : parent.InverseTransformPoint(point);
             return Divide(Quaternion.Inverse(localRotation) * (inParent - localPosition), localScale);
@@ -138,20 +138,9 @@ namespace UnityEngine
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
-        public Vector2 anchoredPosition;
+        private Vector2 anchoredPosition;
         public Vector2 sizeDelta = new Vector2(100, 100);
         private float localZ;
-
-        public Vector2 offsetMin
-        {
-            get => anchoredPosition - Scale(sizeDelta, pivot);
-            set
-            {
-                Vector2 offset = value - offsetMin;
-                sizeDelta -= offset;
-                anchoredPosition += Scale(offset, Vector2.one - pivot);
-            }
-        }
 
         public Vector2 offsetMax
         {
@@ -184,7 +173,7 @@ namespace UnityEngine
         /// <summary>
         /// In its own space, relative to the pivot.
         /// </summary>
-        public Rect rect
+        internal Rect rect
         {
             get
             {
