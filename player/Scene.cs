@@ -95,6 +95,8 @@ public static class Scene
 
         // The camera strip at the top; PanelCamRotate lays it out below the banner every frame.
         var strip = Ui("PanelCamRotate", ui.transform, new Vector2(0, 1), Vector2.one, 1);
+        ((RectTransform)strip.transform).offsetMax = new Vector2(0, -90);
+        ((RectTransform)strip.transform).sizeDelta = new Vector2(0, 90);
         var camRotate = strip.AddComponent<PanelCamRotate>();
         camRotate.ArrowLeft = Graphic<Image>("ArrowLeft", strip.transform);
         camRotate.ArrowRight = Graphic<Image>("ArrowRight", strip.transform);

@@ -122,11 +122,13 @@ namespace UnityEngine
                 }
             }
 
-            foreach (GameObject gameObject in DestroyQueue.ToList())
+            // Destroys asked for meanwhile, by OnDisable say, take effect in this frame too.
+            while (DestroyQueue.Count > 0)
             {
+                GameObject gameObject = DestroyQueue[0];
+                DestroyQueue.RemoveAt(0);
                 DestroyNow(gameObject);
             }
-            DestroyQueue.Clear();
             FrameCount++;
         }
 
@@ -277,11 +279,12 @@ namespace UnityEngine
                 Disable(behaviour);
             }
             gameObject.transform.Attach(null);
+            // Out of the list first: once destroyed, any two compare equal, as null does.
+            Objects.RemoveAll(all.Contains);
             foreach (GameObject g in all)
             {
                 g.destroyed = true;
                 g.components.ForEach(c => c.destroyed = true);
-                Objects.Remove(g);
             }
             Behaviours.RemoveAll(b => b.destroyed);
             Invocations.RemoveAll(i => i.Owner.destroyed);
