@@ -161,6 +161,8 @@ public static class Commands
         foreach (Vector3 spot in new List<Transform> { part }.Concat(part.Cast<Transform>()).SelectMany(c => spots.Select(s => c.position + s * 0.4f)))
         {
             Vector3 pixel = cam.WorldToScreenPoint(spot);
+            // The pixel as printed, so that pressing it is what was checked here.
+            pixel = new Vector3((float)Math.Round(pixel.x), (float)Math.Round(pixel.y), pixel.z);
             if (!cam.pixelRect.Contains(pixel) || RectTransformUtility.RectangleContainsScreenPoint((RectTransform)PanelCamRotate.Instance.transform, pixel))
             {
                 continue;

@@ -21,6 +21,10 @@ public static class Scene
     {
         var roots = new List<GameObject>();
 
+        // Updates run in the order the objects are built, so UserInput comes first, as the
+        // project's script execution order has it: the scripts that read its drag see this frame's.
+        Add<UserInput>(roots, "UserInput");
+
         #region Cameras and light
         roots.Add(new GameObject("Main Camera", typeof(Camera), typeof(MainCamera)));
 
@@ -43,7 +47,6 @@ public static class Scene
         Add<AdManager>(roots, "AdManager").MinuteInterval = 3;
         Add<ColorManager>(roots, "ColorManager");
         Add<Icon3DManager>(roots, "Icon3DManager").SpriteArrow = new Sprite();
-        Add<UserInput>(roots, "UserInput");
         #endregion
 
         var canvas = new GameObject("Canvas", typeof(RectTransform));

@@ -55,6 +55,9 @@ public class Icon3DManager : MonoBehaviour
 		hide = hide || (selected != null && selected.IsRotating);
 		hide = hide || (selected != null && selected.MoveTarget != selected.transform.position);
 
+		// Arrows destroyed with their match's ContainerIcons3D are dropped, so new ones are made.
+		Arrows.RemoveAll(arrow => arrow == null);
+
 		if (selected == null || hide)
 		{
 			foreach (var go in Arrows)

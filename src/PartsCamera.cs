@@ -175,7 +175,7 @@ public class PartsCamera : MonoBehaviour
                 step = max;
             }
 
-            obj.transform.Rotate(Vector3.up, step * (right ? 1 : -1));
+            obj.transform.Rotate(Vector3.up, step * (right ? 1 : -1), Space.World);
             max -= step;
             // Reframes every frame, because the part's bounds change as it turns.
             UpdateTransform();

@@ -243,8 +243,9 @@ public class PuzzleObject : MonoBehaviour {
     /// </summary>
     public void Move(Vector3 target) {
         bool canMove = true;
-        Vector3 direction = (target - transform.position).normalized;
-        if(direction==Vector3.down && transform.position.y <= 0) {
+        // Taken from where the piece is going, so a step made while it still glides is judged right.
+        Vector3 direction = (target - MoveTarget).normalized;
+        if(direction==Vector3.down && MoveTarget.y <= 0) {
             canMove = false;
         }
         if (target.y < 0) {

@@ -111,7 +111,9 @@ public class JobTests : GameTest
             Do("click BtnRight");
         }
         Transform part = Match.Instance.SelectedPart.transform;
-        Vector3 turned = Quaternion.AngleAxis(90, part.up) * (part.GetChild(0).position - part.position);
+        // On its side, as SetRandomRotation often leaves it: its own up is level, the turn's is not.
+        part.rotation = Quaternion.Euler(0, 0, 90);
+        Vector3 turned = Quaternion.AngleAxis(90, Vector3.up) * (part.GetChild(0).position - part.position);
         Do("press 360 260", "move 150 260", "release", "wait 1");
         Assert.Equal(Cell(turned), Cell(part.GetChild(0).position - part.position));
     }
@@ -223,9 +225,9 @@ public class JobTests : GameTest
         Play();
         Do("click BtnAdd", "click BtnAdd", "wait 0.5");
 
-        Do("press 360 1090", "move 600 1090");
+        Do("press 360 1090", "move 600 1090", "release");
         Assert.Equal("camera strip: arrows ArrowRight red; view from (-1, 1, 1)", Line(Show(), "camera strip"));
-        Do("release", "wait 1.5");
+        Do("wait 1.5");
         Assert.Equal("camera strip: arrows ; view from (-1, 1, 1)", Line(Show(), "camera strip"));
 
         Camera cam = MainCamera.Instance.Cam;
@@ -245,6 +247,12 @@ public class JobTests : GameTest
         Do($"press {x} {y}", $"move {x - 200} {y - 113}");
         Assert.Equal("arrows: 0", Line(Show(), "arrows:"));
         Do("release", "wait 0.5");
+        Assert.Equal("arrows: 4", Line(Show(), "arrows:"));
+
+        // The arrows went with the match quit while they showed: a new match makes its own.
+        Do("click BtnQuit", "click BtnYes");
+        Play();
+        Do("click BtnAdd", "wait 0.5");
         Assert.Equal("arrows: 4", Line(Show(), "arrows:"));
     }
 

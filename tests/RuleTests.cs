@@ -88,6 +88,10 @@ public class RuleTests : GameTest
         Assert.Equal(Vector3.up, part.MoveTarget);
         part.Move(new Vector3(1, 1, 0));
         Assert.Equal(new Vector3(1, 1, 0), part.MoveTarget);
+
+        // Still at (0, 1, 0), not yet glided there: the step down would take the lower cube below.
+        part.Move(new Vector3(1, 0, 0));
+        Assert.Equal(new Vector3(1, 1, 0), part.MoveTarget);
     }
 
     [Fact]
