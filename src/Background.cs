@@ -60,7 +60,7 @@ public class Background : MonoBehaviour
             Vector3 direction = cube.transform.localPosition.normalized;
             // A cube exactly at the origin normalizes to zero, so it gets a random direction in
             // the XY plane instead.
-            if (direction.magnitude < 1)
+            if (direction == Vector3.zero)
             {
                 direction = Quaternion.Euler(0, 0, Random.Range(0f, 360f)) * Vector3.up;
                 direction.Normalize();

@@ -91,9 +91,9 @@ public class Level : MonoBehaviour
         for (int i = 0; i < Match.Instance.ContainerInGame.transform.childCount; i++)
         {
             // The list is fetched again each pass, so cubes grouped in earlier passes are dropped
-            // by the IsMultiple filter.
+            // by the IsMultiple filter, and cubes already made parts are dropped too.
             List<GameObject> validPuzzleObjects = Match.Instance.InGameObjects;
-            validPuzzleObjects.RemoveAll(x => x.GetComponent<PuzzleObject>().IsMultiple);
+            validPuzzleObjects.RemoveAll(x => x.GetComponent<PuzzleObject>().IsMultiple || parts.Contains(x.GetComponent<PuzzleObject>()));
 
             if (validPuzzleObjects.Count > 0)
             {

@@ -327,6 +327,9 @@ public class Match : MonoBehaviour
 					{
 						yield return null;
 					}
+					// The click that ends this text stays down for the rest of the frame; the next
+					// text waits for a frame of its own so that click does not end it too.
+					yield return null;
 				}
 			}
 		}

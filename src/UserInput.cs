@@ -64,10 +64,12 @@ public class UserInput : MonoBehaviour {
                         Plane plane = new Plane(Vector3.up, Vector3.zero);
                         float dis = 0;
                         float dis2 = 0;
-                        // Both rays must hit the y = 0 plane; if either misses, TouchDrag3D keeps
-                        // its previous value.
+                        // Both rays must hit the y = 0 plane; if either misses, there is no ground
+                        // drag, so a slide's last drag cannot repeat while the pointer rests.
                         if (plane.Raycast(ray, out dis) && plane.Raycast(dragRay, out dis2)) {
                             TouchDrag3D = dragRay.GetPoint(dis2) - ray.GetPoint(dis);
+                        } else {
+                            TouchDrag3D = Vector3.zero;
                         }
                     }
                 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -80,6 +81,7 @@ public class JobTests : GameTest
     public void J4_MarkedLevelAdsFirstThenTellsItsRule()
     {
         Start(doneLevels: 3);
+        Loader.Instance.Levels[3].AddComponent<SecondRule>();
         Do("click Play");
         Assert.Contains("ad: interstitial shown", Printed.ToString());
 
@@ -90,6 +92,21 @@ public class JobTests : GameTest
         Assert.Equal(MatchState.None, Match.Instance.State);
         var red = Match.Instance.InGameObjectsAll.Where(c => c.GetComponent<PuzzleObject>().StandardColor == Color.red);
         Assert.Equal(new[] { "(0,1,0)", "(0,1,1)", "(2,1,0)", "(2,1,1)" }, red.Select(c => Cell(c.transform.position)).OrderBy(c => c));
+
+        // The tap that ends one rule's text leaves the next rule's text showing.
+        Do("press 360 50", "release");
+        Assert.Equal("Second rule", PanelHUD.Instance.TopText.text);
+    }
+
+    /// <summary>
+    /// A second mutator with text, beside the level's own.
+    /// </summary>
+    private class SecondRule : MonoBehaviour, ILevelMutator
+    {
+        public string GetInformation() => "Second rule";
+        public bool IsDone() => true;
+        public void OnSingleCubesCreated(List<GameObject> cubes) { }
+        public void OnPartsCreated(List<PuzzleObject> parts) { }
     }
 
     [Fact]
@@ -177,6 +194,19 @@ public class JobTests : GameTest
         (x, y) = PressAt(Line(Show(), "in game: part 2"));
         Do($"press {x} {y}", $"move {x} {y - 76}", $"move {x} {y - 176}", $"move {x} {y - 276}", "release", "wait 0.5");
         Assert.StartsWith("in game: part 2 cells (1,0,0) ", Line(Show(), "in game: part 2"));
+    }
+
+    [Fact]
+    public void J8_PointerHeldOffTheGroundAfterASlideSlidesNoFurther()
+    {
+        Start();
+        Play();
+        Do("click BtnAdd", "wait 1");
+        var (x, y) = PressAt(Line(Show(), "in game: part 1"));
+
+        // From this low view the screen's bottom edge lies below the ground plane.
+        Do($"press {x} {y}", $"move {x - 250} {y - 140}", $"move {x - 250} 10", "wait 0.5", "release", "wait 0.5");
+        Assert.StartsWith("in game: part 1 cells (1,0,0) ", Line(Show(), "in game: part 1"));
     }
 
     [Fact]
