@@ -66,8 +66,7 @@ public class AdManager : MonoBehaviour
 
     void PrepareGoogleAd()
     {
-        string googleAdId = string.Empty;
-        googleAdId = "YOUR_INTERSTITIAL_AD_UNIT_ID";
+        string googleAdId = "YOUR_INTERSTITIAL_AD_UNIT_ID";
 
         AdInter = new InterstitialAd(googleAdId);
         AdRequest nextRequest = new AdRequest.Builder().Build();
@@ -181,8 +180,7 @@ public class AdManager : MonoBehaviour
         {
             try
             {
-                string bannerId = string.Empty;
-                bannerId = "YOUR_BANNER_AD_UNIT_ID";
+                string bannerId = "YOUR_BANNER_AD_UNIT_ID";
                 AdBanner = new BannerView(bannerId, AdSize.SmartBanner, AdPosition.Top);
                 AdRequest newRequest = new AdRequest.Builder().Build();
 
