@@ -23,7 +23,7 @@ public class Loader : MonoBehaviour
         StandardRes = UnityEngine.Screen.currentResolution;
         if (!Application.isEditor)
         {
-            float aspect = (float)UnityEngine.Screen.currentResolution.width / (float)UnityEngine.Screen.currentResolution.height;
+            float aspect = (float)UnityEngine.Screen.currentResolution.width / UnityEngine.Screen.currentResolution.height;
             // Outside the editor, the game renders at 720 px wide windowed, with the height
             // keeping the screen's aspect.
             UnityEngine.Screen.SetResolution(720, (int)(720 / aspect), false, 60);

@@ -172,7 +172,7 @@ public class Match : MonoBehaviour
 		PartsCamera.Instance.Cam.Render();
 
 		// Create match
-		var match = (GameObject)Instantiate(Loader.Instance.PrefabMatch);
+		var match = Instantiate(Loader.Instance.PrefabMatch);
 		var lvl = Instantiate(level, match.transform).GetComponent<Level>();
 
 		match.GetComponent<Match>().CurrentLevelPrefab = level.GetComponent<Level>();
@@ -208,7 +208,7 @@ public class Match : MonoBehaviour
 		{
 			for (int z = 0; z < CurrentLevel.SizeZ; z++)
 			{
-				GameObject quad = (GameObject)Instantiate(PrefabQuad, ContainerGround.transform);
+				GameObject quad = Instantiate(PrefabQuad, ContainerGround.transform);
 				quad.transform.position = new Vector3(x, -0.5f, z);
 				quad.transform.localScale = Vector3.one * 0.95f;
 				GroundPlates.Add(quad.GetComponent<MeshRenderer>());
@@ -574,7 +574,7 @@ public class Match : MonoBehaviour
 		{
 			// Only a deselect of the current selection clears it; deselecting another part leaves
 			// it.
-			SelectedPartInGame = obj.GetComponent<PuzzleObject>();
+			SelectedPartInGame = obj;
 		}
 		else if (SelectedPartInGame == obj)
 		{

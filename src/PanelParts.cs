@@ -37,7 +37,7 @@ public class PanelParts : MonoBehaviour {
         if (go_part != null) {
             // The tray shows one part at a time: hide the current one, then activate its
             // neighbour.
-            go_part.gameObject.SetActive(false);
+            go_part.SetActive(false);
 
             // Wraps backwards, so with 3 parts Left from index 0 goes to 2. The index comes from
             // the part's own parent but the child is fetched from ContainerParts, so the two must
@@ -58,7 +58,7 @@ public class PanelParts : MonoBehaviour {
         GameObject go_part = Match.Instance.SelectedPart;
 
         if (go_part != null) {
-            go_part.gameObject.SetActive(false);
+            go_part.SetActive(false);
 
             int sibling_index = go_part.transform.GetSiblingIndex() + 1;
             // Wraps forward, so Right from the last part goes to index 0.

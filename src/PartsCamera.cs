@@ -115,7 +115,7 @@ public class PartsCamera : MonoBehaviour
                 // A drag is tracked only if it began inside this camera's viewport.
                 if (Cam.pixelRect.Contains(Input.mousePosition))
                 {
-                    TouchPos1 = (Vector2)Input.mousePosition;
+                    TouchPos1 = Input.mousePosition;
                 }
             }
 

@@ -238,13 +238,13 @@ public class UserInput : MonoBehaviour {
                             // stays on a grid axis; e.g. (0.7, 0.1, -0.71) becomes (0, 0, -1).
                             float dominantSide = Mathf.Max(Mathf.Abs(axis.x), Mathf.Abs(axis.y), Mathf.Abs(axis.z));
                             if (Mathf.Abs(axis.x) == dominantSide) {
-                                axis = new Vector3(Mathf.Sign(axis.x) * 1, 0, 0);
+                                axis = new Vector3(Mathf.Sign(axis.x), 0, 0);
                             }
                             if (Mathf.Abs(axis.y) == dominantSide) {
-                                axis = new Vector3(0, Mathf.Sign(axis.y) * 1, 0);
+                                axis = new Vector3(0, Mathf.Sign(axis.y), 0);
                             }
                             if (Mathf.Abs(axis.z) == dominantSide) {
-                                axis = new Vector3(0, 0, Mathf.Sign(axis.z) * 1);
+                                axis = new Vector3(0, 0, Mathf.Sign(axis.z));
                             }
                         }
                         // Pieces limited to Y turns ignore vertical swipes.
@@ -255,7 +255,7 @@ public class UserInput : MonoBehaviour {
                                     // as the first.
                                     if (RotationAxis.magnitude == 0 || RotationAxis == axis) {
                                         RotationAxis = axis;
-                                        panel.GetComponent<PuzzleObject>().Rotate(RotationAxis, 90 * origin);
+                                        panel.Rotate(RotationAxis, 90 * origin);
                                         TouchPos1 = Input.mousePosition;
                                         RotatedPart = true;
                                     }
@@ -265,7 +265,7 @@ public class UserInput : MonoBehaviour {
                                 if (TouchPos1 != null) {
                                     if (RotationAxis.magnitude == 0 || RotationAxis == axis) {
                                         RotationAxis = axis;
-                                        panel.GetComponent<PuzzleObject>().Rotate(RotationAxis, -90 * origin);
+                                        panel.Rotate(RotationAxis, -90 * origin);
                                         TouchPos1 = Input.mousePosition;
                                         RotatedPart = true;
                                     }
@@ -279,7 +279,7 @@ public class UserInput : MonoBehaviour {
                                 axis = Vector3.up;
                                 if (RotationAxis.magnitude == 0 || RotationAxis == axis) {
                                     RotationAxis = axis;
-                                    panel.GetComponent<PuzzleObject>().Rotate(RotationAxis, 90 * -Mathf.Sign(TouchDrag.x));
+                                    panel.Rotate(RotationAxis, 90 * -Mathf.Sign(TouchDrag.x));
                                     TouchPos1 = Input.mousePosition;
                                     RotatedPart = true;
                                 }
