@@ -99,11 +99,11 @@ public class UserInput : MonoBehaviour {
     private void CheckForPicking() {
         // Press with nothing selected selects the hit piece at once; a release after a short drag
         // toggles it, unless that press already selected it.
-        bool panelBlockClickOnMouseDown = Input.GetKeyDown(KeyCode.Mouse0) && Match.Instance.SelectedPartInGame == null;
+        bool pickOnMouseDown = Input.GetKeyDown(KeyCode.Mouse0) && Match.Instance.SelectedPartInGame == null;
         // Short means under a fifth of the camera width, e.g. under 216 px on a 1080 px wide view.
-        bool panelBlockClickOnMouseUp = Input.GetKeyUp(KeyCode.Mouse0) && TouchDrag.magnitude < MainCamera.Instance.Cam.pixelWidth*0.2f && !PickedWithMouseDown;
-        bool clickedOutside = Input.GetKeyDown(KeyCode.Mouse0);
-        if (panelBlockClickOnMouseDown || panelBlockClickOnMouseUp || clickedOutside) {
+        bool pickOnMouseUp = Input.GetKeyUp(KeyCode.Mouse0) && TouchDrag.magnitude < MainCamera.Instance.Cam.pixelWidth*0.2f && !PickedWithMouseDown;
+        bool pressed = Input.GetKeyDown(KeyCode.Mouse0);
+        if (pickOnMouseDown || pickOnMouseUp || pressed) {
             // No picking once the gesture has slid or turned a piece, so releasing after a drag
             // does not toggle selection.
             if (!TranslatingPart&&!RotatedPart) {
@@ -118,17 +118,17 @@ public class UserInput : MonoBehaviour {
                             // RaycastHit is a struct, so "not found" shows as a null transform
                             // rather than a null result.
                             if (newPart.transform != null) {
-                                if (panelBlockClickOnMouseDown) {
+                                if (pickOnMouseDown) {
                                     PickedWithMouseDown = true;
                                 }
                                 TouchedPart = newPart.transform.gameObject;
                                 bool wasSelected = newPart.transform.GetComponent<PuzzleObject>().Selected;
-                                if (panelBlockClickOnMouseUp) {
+                                if (pickOnMouseUp) {
                                     // Selection always goes to the root object so a multi-block
                                     // piece is selected as a whole.
                                     Match.Instance.SelectPart(newPart.transform.GetComponent<PuzzleObject>().RootObject, !wasSelected);
                                 }
-                                if (panelBlockClickOnMouseDown) {
+                                if (pickOnMouseDown) {
                                     Match.Instance.SelectPart(newPart.transform.GetComponent<PuzzleObject>().RootObject, true);
                                 }
                             }
@@ -144,8 +144,8 @@ public class UserInput : MonoBehaviour {
             // A slide needs at least one world unit of drag on the ground plane, i.e. one grid
             // cell.
             if (TouchPos1.HasValue && TouchDrag3D.magnitude >= 1) {
-                PuzzleObject panel = Match.Instance.SelectedPartInGame;
-                if (panel != null) {
+                PuzzleObject selectedPart = Match.Instance.SelectedPartInGame;
+                if (selectedPart != null) {
                     GameObject part = null;
                     // The first step of a slide must start on a selected piece under the press
                     // point; later steps keep moving the selected piece even when the pointer has
@@ -160,7 +160,7 @@ public class UserInput : MonoBehaviour {
                             }
                         }
                     } else {
-                        part = panel.gameObject;
+                        part = selectedPart.gameObject;
                     }
                     if (part != null) {
                         PuzzleObject partPuzzle = part.GetComponent<PuzzleObject>();
@@ -176,19 +176,19 @@ public class UserInput : MonoBehaviour {
                             // Snaps the ground drag to the closest of the four horizontal grid
                             // directions.
                             float angle = axis.Min(x => Vector3.Angle(x, TouchDrag3D.normalized));
-                            Vector3 go = axis.Find(x => Vector3.Angle(x, TouchDrag3D.normalized) == angle);
+                            Vector3 direction = axis.Find(x => Vector3.Angle(x, TouchDrag3D.normalized) == angle);
                             // A mostly vertical screen drag (within 22.5° of up or down) overrides
                             // that and moves the piece in height.
                             if (Vector3.Angle(Vector3.up, TouchDrag)<=22.5f) {
-                                go = Vector3.up;
+                                direction = Vector3.up;
                             }
                             if (Vector3.Angle(Vector3.down, TouchDrag) <= 22.5f) {
-                                go = Vector3.down;
+                                direction = Vector3.down;
                             }
                             // The axis is fixed on the first step; afterwards only its sign may
                             // flip, so a slide stays on one line.
                             if (!TranslatingPart) {
-                                TranslationAxis = go;
+                                TranslationAxis = direction;
                             } else {
                                 if (TranslationAxis != Vector3.up && TranslationAxis != -Vector3.up) {
                                     if (Vector3.Angle(TouchDrag3D.normalized, TranslationAxis) > 90) {
@@ -221,10 +221,10 @@ public class UserInput : MonoBehaviour {
             if (TouchPos1.HasValue) {
                 // Turning needs a drag of at least a fifth of the camera width.
                 if (TouchDrag.magnitude >= MainCamera.Instance.Cam.pixelWidth * 0.2f) {
-                    PuzzleObject panel = Match.Instance.SelectedPartInGame;
-                    if (panel != null) {
+                    PuzzleObject selectedPart = Match.Instance.SelectedPartInGame;
+                    if (selectedPart != null) {
                         Vector3 axis = Vector3.zero;
-                        float origin = 1;
+                        float turnSign = 1;
                         if (TouchPos1 != null) {
                             // The left half of the screen turns about the camera's local Z axis,
                             // the right half about its local X axis with the direction reversed.
@@ -232,7 +232,7 @@ public class UserInput : MonoBehaviour {
                                 axis = MainCamera.Instance.LocalAxisZ;
                             } else {
                                 axis = MainCamera.Instance.LocalAxisX;
-                                origin = -1;
+                                turnSign = -1;
                             }
                             // Snaps the camera axis to its largest world component so the turn
                             // stays on a grid axis; e.g. (0.7, 0.1, -0.71) becomes (0, 0, -1).
@@ -248,14 +248,14 @@ public class UserInput : MonoBehaviour {
                             }
                         }
                         // Pieces limited to Y turns ignore vertical swipes.
-                        if (!panel.OnlyYRotatable) {
+                        if (!selectedPart.OnlyYRotatable) {
                             if (Vector3.Angle(Vector3.up, TouchDrag) <= 22.5f) {
                                 if (TouchPos1 != null) {
                                     // Within one gesture every further turn must use the same axis
                                     // as the first.
                                     if (RotationAxis.magnitude == 0 || RotationAxis == axis) {
                                         RotationAxis = axis;
-                                        panel.Rotate(RotationAxis, 90 * origin);
+                                        selectedPart.Rotate(RotationAxis, 90 * turnSign);
                                         TouchPos1 = Input.mousePosition;
                                         RotatedPart = true;
                                     }
@@ -265,7 +265,7 @@ public class UserInput : MonoBehaviour {
                                 if (TouchPos1 != null) {
                                     if (RotationAxis.magnitude == 0 || RotationAxis == axis) {
                                         RotationAxis = axis;
-                                        panel.Rotate(RotationAxis, -90 * origin);
+                                        selectedPart.Rotate(RotationAxis, -90 * turnSign);
                                         TouchPos1 = Input.mousePosition;
                                         RotatedPart = true;
                                     }
@@ -279,7 +279,7 @@ public class UserInput : MonoBehaviour {
                                 axis = Vector3.up;
                                 if (RotationAxis.magnitude == 0 || RotationAxis == axis) {
                                     RotationAxis = axis;
-                                    panel.Rotate(RotationAxis, 90 * -Mathf.Sign(TouchDrag.x));
+                                    selectedPart.Rotate(RotationAxis, 90 * -Mathf.Sign(TouchDrag.x));
                                     TouchPos1 = Input.mousePosition;
                                     RotatedPart = true;
                                 }
