@@ -218,14 +218,12 @@ public class PuzzleObject : MonoBehaviour {
 
     public void SetRandomRotation() {
         float[] rotations = new float[] { 0, 90, 180, 270 };
-        float[] rotationsXZ = new float[] { 0, 90, 180, 270 };
-        float[] rotationsYZ = new float[] { 0, 90, 180, 270 };
         if (!OnlyYRotatable) {
             transform.Rotate(Vector3.right, rotations[Random.Range(0, 4)]);
         }
-        transform.Rotate(Vector3.up, rotationsXZ[Random.Range(0, 4)]);
+        transform.Rotate(Vector3.up, rotations[Random.Range(0, 4)]);
         if (!OnlyYRotatable) {
-            transform.Rotate(Vector3.forward, rotationsYZ[Random.Range(0, 4)]);
+            transform.Rotate(Vector3.forward, rotations[Random.Range(0, 4)]);
         }
     }
 
