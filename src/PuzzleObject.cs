@@ -219,11 +219,11 @@ public class PuzzleObject : MonoBehaviour {
     public void SetRandomRotation() {
         float[] rotations = new float[] { 0, 90, 180, 270 };
         if (!OnlyYRotatable) {
-            transform.Rotate(Vector3.right, rotations[Random.Range(0, 4)]);
+            transform.Rotate(Vector3.right, rotations[Random.Range(0, rotations.Length)]);
         }
-        transform.Rotate(Vector3.up, rotations[Random.Range(0, 4)]);
+        transform.Rotate(Vector3.up, rotations[Random.Range(0, rotations.Length)]);
         if (!OnlyYRotatable) {
-            transform.Rotate(Vector3.forward, rotations[Random.Range(0, 4)]);
+            transform.Rotate(Vector3.forward, rotations[Random.Range(0, rotations.Length)]);
         }
     }
 
