@@ -178,7 +178,7 @@ public class PuzzleObject : MonoBehaviour {
                 // On overshoot the step is cut back so the total turned equals the requested angle
                 // exactly.
                 if ((Mathf.Sign(a) == 1 && Rotations[axis] < 0) || (Mathf.Sign(a) == -1 && Rotations[axis] > 0)) {
-                    a -= -1 * Rotations[axis];
+                    a += Rotations[axis];
                     Rotations[axis] = 0;
                     CurrentRotationSpeed = 0;
                 }
